@@ -22,9 +22,9 @@ namespace Welririx.Resources
         protected EditBox ebAccountName;
         protected EditBox ebAccountNo;
         protected EditBox edEffective;
-        protected EditBox ebTransmit;
+        protected EditBox ebDDTransmitDate;
         protected DropDownBox ddbAccountType;
-        protected DropDownBox ddbStatus;
+        protected DropDownBox ddbDDStatus;
         protected EditBox ebDirectDebitExpireDate;
         protected EditBox ebExpireReason;
         protected CheckBox cbIncludeDonation;
