@@ -30,7 +30,7 @@ http {
     }
 }
 CONF
-trap 'kill $(jobs -p) 2>/dev/null' EXIT
+trap 'kill $(jobs -p) 2>/dev/null' EXIT INT TERM
 fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:$FCGI_PORT &
 nginx -c "$RUN/nginx.conf" &
 echo "http://127.0.0.1:$PORT/Default.aspx"

@@ -35,6 +35,11 @@
 
     void Page_PreRender(object sender, EventArgs e)
     {
+        // A dialog closed during this request hands its values to the page the browser is sent to.
+        if (Response.RedirectLocation != null)
+        {
+            return;
+        }
         object[] returned = Session[ChildVisualApplet.ReturnedKey] as object[];
         MessageBox box = Session[ChildVisualApplet.MessageKey] as MessageBox;
         if (returned != null)

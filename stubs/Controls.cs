@@ -183,7 +183,7 @@ namespace Welririx.UI.Web.Controls
         {
             base.OnPreRender(e);
             MessageBox box = Session[ChildVisualApplet.MessageKey] as MessageBox;
-            if (box != null && !Response.IsRequestBeingRedirected)
+            if (box != null && Response.RedirectLocation == null)
             {
                 string buttons = NullDefault.StringDefault;
                 foreach (string button in box.Type == CmdShowMessageBox.MessageBoxType.YesNo ? new[] { "Yes", "No" } : new[] { "OK" })
