@@ -306,9 +306,9 @@ namespace Welririx.Resources
             if (this.ValidatePageControls() == true)
             {
                 IIdentityBanking identityBanking = (IIdentityBanking)base.CompList.GetByID(m_CompId_IdentityBanking);
-                // A key of 1 or less counts as no identity chosen and makes the user pick one
+                // A key of 0 means no identity chosen and makes the user pick one
                 // before saving.
-                if (identityBanking.Identity.IdentityKey > 1)
+                if (identityBanking.Identity.IdentityKey > 0)
                 {
                     if (identityBanking != null)
                     {

@@ -82,8 +82,8 @@ namespace Welririx.Resources
 
             if (base.CurrentUser.HasAccess(ACCESSID_UPDATEBANK) == true)
             {
-                // Keys of 1 or less are ignored without any message, and the modal does not open.
-                if (nIdentityBankingKey > 1)
+                // Keys of 0 or less are ignored without any message, and the modal does not open.
+                if (nIdentityBankingKey > 0)
                 {
                     IIdentityBanking identityBanking = (IIdentityBanking)base.CompList.GetByID(m_CompId_IdentityBanking);
                     IDirectDebitSetup ddSetup = (IDirectDebitSetup)base.CompList.GetByID(m_CompId_DDSetup);
@@ -283,7 +283,7 @@ namespace Welririx.Resources
             if (this.ValidatePageControls() == true)
             {
                 IIdentityBanking identityBanking = (IIdentityBanking)base.CompList.GetByID(m_CompId_IdentityBanking);
-                if (identityBanking.Identity.IdentityKey > 1)
+                if (identityBanking.Identity.IdentityKey > 0)
                 {
                     if (identityBanking != null)
                     {
@@ -388,7 +388,7 @@ namespace Welririx.Resources
                 if (sClicked.Equals("Yes") && Result.IsSuccess == true)
                 {
                     IIdentityBanking identityBanking = (IIdentityBanking)base.CompList.GetByID(m_CompId_IdentityBanking);
-                    if (identityBanking.Identity.IdentityKey > 1)
+                    if (identityBanking.Identity.IdentityKey > 0)
                     {
                         if (identityBanking != null)
                         {
