@@ -186,7 +186,7 @@ namespace Welririx.Resources
                             dynamicGUI.SetParent(m_MainGroupArea);
 
                             Label nameLabel = new Label();
-                            nameLabel.ID = "lblNmae";
+                            nameLabel.ID = "lblName";
                             nameLabel.Text = ServerApplication.Strings.LoadLocalString("LastFirstSSNLastFour", this, new string[] { identityBanking.Identity.LastName, 
                                                         identityBanking.Identity.FirstName, identityBanking.Identity.IDLast4 });
                             nameLabel.Width = System.Web.UI.WebControls.Unit.Pixel(m_Width);
