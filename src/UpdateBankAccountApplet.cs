@@ -223,7 +223,7 @@ namespace Welririx.Resources
                                 EditBox routingNo = base.FindControl<EditBox>("ebRoutingNo");
                                 if(routingNo != null)
                                 {
-                                    routingNo.Text = identityBanking.BankRoutingNumber.ToString().PadLeft(9, '0');
+                                    routingNo.Text = identityBanking.BankRoutingNumber.PadLeft(9, '0');
                                 }
                             }
 
